@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IInteractable
+{
+	event InputManager.InteractAction OnInteract;
+	void Interact();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Legs : BodyPart 
+{
+	public Vector2 rateOfFireRange;
+	public float moveSpeed;
+}
