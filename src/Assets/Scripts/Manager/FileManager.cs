@@ -483,7 +483,8 @@ public class FileManager : Manager {
 	public bool IsLanguageSupported (string langName) {
 		string target = langName.ToLower();
 		foreach (string filePath in LanguageFilePaths) {
-			if (filePath.Substring(filePath.IndexOf('\\') + 1).Replace(".xml", string.Empty) == target) {
+			string fileName = filePath.Replace('\\', '/');
+			if (fileName.Substring(fileName.LastIndexOf('/') + 1).Replace(".xml", string.Empty) == target) {
 				return true;
 			}
 		}

@@ -71,7 +71,7 @@ public class TypeText : MonoBehaviour
 	{
 		text.text = string.Empty;
 		IsTyping = true;
-		float updateTime = 1 / Manager.UI.typeSpeed;
+		float updateTime = 1f / Manager.UI.typeSpeed;
 
 		for (int i = 0; i < target.Length; i++)
 		{

@@ -67,7 +67,7 @@ public abstract class Actor : MonoBehaviour {
 
     public Vector2 WorldPositionOfSpriteBounds
     {
-        get { return (Vector2)transform.position + Renderer.bounds.size; }
+        get { return (Vector2)transform.position + (Vector2)Renderer.bounds.size; }
     }
 
     // Like the sprite ones, but for the collider
@@ -90,7 +90,7 @@ public abstract class Actor : MonoBehaviour {
 
     public Vector2 WorldPositionOfColliderBounds
     {
-        get { return (Vector2)transform.position + Collider.bounds.size; }
+        get { return (Vector2)transform.position + (Vector2)Collider.bounds.size; }
     }
 
     public bool IsAPlayer

@@ -8,12 +8,12 @@ public class DialoguePanel : Panel
     public Text nameText;
     public TypeText typeText;
 
-    private DialogueManager.DialogueTarget Target   { get { return Manager.Dialogue.ActiveDialogue; } }
-    private DialogueManager.DialogueTarget.Message Message
+    private DialogueManager.Dialogue Target   { get { return Manager.Dialogue.ActiveDialogue; } }
+    private DialogueManager.Dialogue.Message Message
     {
         get
         {
-            DialogueManager.DialogueTarget target = Target;
+            DialogueManager.Dialogue target = Target;
             return target == null ? null : target.CurrentMessage;
         }
     }

@@ -44,8 +44,8 @@ public class LanguageSelectionPanel : Panel
         Button previousButton = null;
         for(int i = 0; i < languagePaths.Length; i++)
         {
-            string lang = languagePaths[i];
-            string langName = lang.Substring(lang.IndexOf('\\') + 1).Replace(".xml", string.Empty);
+            string lang = languagePaths[i].Replace('\\', '/');
+            string langName = lang.Substring(lang.LastIndexOf('/') + 1).Replace(".xml", string.Empty);
 
             // Create a language button prefab and manipulat it's text to reflect the language.
             GameObject langButton = Instantiate(languageButtonPrefab, scrollViewContent.transform);

@@ -63,6 +63,7 @@ public class HUDPanel : Panel
         // Intialize proper HUD.
         UpdateGameModeHUD();
 
+        Manager.Game.Player.QuestLog.OnTrackQuest += AddLastTrackedQuestToViewer;
         if(Manager.Game.StoryMode)
             UpdateQuestViewer();
 
