@@ -1,0 +1,36 @@
+// Stands in for the player's hands on Unity's input devices: the host side of Input and of UI clicks.
+using System.Linq;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static partial class Host
+    {
+        internal static GameObject PointerTarget;
+
+        public static void SetKey(KeyCode key, bool held)
+        {
+            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2) SetMouseButton(key - KeyCode.Mouse0, held);
+            else if (held) Input.keys.Add(key); else Input.keys.Remove(key);
+        }
+        public static void SetMouseButton(int button, bool held) => Input.mouse[button] = held;
+        public static Vector3 MousePosition
+        {
+            get => Input.mousePosition;
+            set { if (value != Input.mousePosition) PointerTarget = null; Input.mousePosition = value; }
+        }
+        public static void SetAxis(string axis, float value) => Input.axes[axis] = Mathf.Clamp(value, -1, 1);
+        public static void ReleaseAll() { Input.Clear(); XInputDotNetPure.GamePad.ReleaseAll(); PointerTarget = null; Cursor.visible = true; }
+
+        public static bool Click(string objectName)
+        {
+            var s = Objects.LastOrDefault(o => o != null && o.name == objectName && o.activeInHierarchy && (o.GetComponent<Button>() != null || o.GetComponent<Toggle>() != null));
+            if (s == null) return false;
+            PointerTarget = s;
+            var sel = (Selectable)s.GetComponent<Button>() ?? s.GetComponent<Toggle>();
+            if (!sel.interactable || !sel.enabled) return true;
+            if (sel is Button b) b.onClick.Invoke(); else ((Toggle)sel).isOn = !((Toggle)sel).isOn;
+            return true;
+        }
+    }
+}
