@@ -99,7 +99,10 @@ public class FileManager : Manager {
 
 	void Start() {
 		LoadSettings();
-		LoadGame();
+	}
+
+	protected override void OnLevelFinishedLoading(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode) {
+		if (Manager.Files == this) LoadGame();
 	}
 
 	#endregion INITIALIZATION
@@ -264,7 +267,7 @@ public class FileManager : Manager {
 		}
 
 		//if we are in story mode load any quests who's saves have stuff in.
-		if (Manager.Game.StoryMode) {
+		if (Manager.Game.StoryMode && Manager.Game.Player != null) {
 			filePaths = Directory.GetFiles(SavedQuestsDir);
 			for (int i = 0; i < filePaths.Length; i++) {
 				string filePath = filePaths[i];

@@ -35,7 +35,10 @@ public class LocalizedText : Text
         base.OnEnable();
 
         if(Application.isPlaying)
+        {
             Manager.Game.OnLanguageChanged += SetText;
+            if(startingText != null) SetText();
+        }
     }
 
     protected override void OnDisable()

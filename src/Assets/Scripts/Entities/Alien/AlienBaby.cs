@@ -109,6 +109,6 @@ public class AlienBaby : Alien
 
     void UnfreezeSpawn()
     {
-        spawn.AllowMovement(true);
+        if (spawn != null) spawn.AllowMovement(true);
     }
 }
