@@ -164,7 +164,7 @@ public static partial class Scenes
         cf.followSpeed = 5f;
         cf.thresholdBounds = new CameraFollow.ViewportBounds(0.3f, 0.3f, 0.3f, 0.3f);
         cf.immobileBounds = new CameraFollow.ViewportBounds(0.05f, 0.05f, 0.05f, 0.05f);
-        cf.multiplayerBounds = new CameraFollow.ViewportBounds(0.1f, 0.1f, 0.1f, 0.1f);
+        cf.multiplayerBounds = new CameraFollow.ViewportBounds(0.02f, 0.02f, 0.02f, 0.02f);
         Background(Cam.transform);
     }
 

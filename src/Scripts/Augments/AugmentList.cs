@@ -79,7 +79,7 @@ public class AugmentList : IEnumerable<Augment>
             return;
 
         List<Augment> relevantList = GetRelevantList(augment.TargetField);
-        if (relevantList.Count == 0)
+        if (!relevantList.Exists(x => x.Name == augment.Name))
         {
             augment.List = this;
             relevantList.Add(augment);

@@ -235,14 +235,15 @@ public class AudioManager : Manager
 			musicIsTransitioning = true;
 			StopCoroutine("PauseMusic");
 			Music.Play();
+			float targetVolume = desiredMusicVolume * masterVolume;
 
-			while (Music.volume != desiredMusicVolume)
+			while (Music.volume != targetVolume)
 			{
-				Music.volume = Mathf.Lerp(Music.volume, desiredMusicVolume, fadeSpeed * Time.deltaTime);
+				Music.volume = Mathf.Lerp(Music.volume, targetVolume, fadeSpeed * Time.deltaTime);
 
-				if (Music.volume > desiredMusicVolume - 0.05f || Music.volume > desiredMusicVolume) 
+				if (Music.volume > targetVolume - 0.05f || Music.volume > targetVolume) 
 				{ 
-					Music.volume = desiredMusicVolume; 
+					Music.volume = targetVolume; 
 				}
 				
 				yield return null;
