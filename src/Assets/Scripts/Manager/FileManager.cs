@@ -1,6 +1,7 @@
 using System.IO;
 using System.Xml;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 //due to how app paths are set up, we can't make constants of these, so we'll make them data, and be relatively constant.
 public class FileManager : Manager {
@@ -101,7 +102,7 @@ public class FileManager : Manager {
 		LoadSettings();
 	}
 
-	protected override void OnLevelFinishedLoading(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode) {
+	protected override void OnLevelFinishedLoading(Scene scene, LoadSceneMode mode) {
 		if (Manager.Files == this) LoadGame();
 	}
 
