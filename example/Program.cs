@@ -61,7 +61,7 @@ public static class Program
             case "show": Show(); return;
             case "mouse": Host.MousePosition = new Vector3(F(t[1]), F(t[2]), 0); return;
             case "click":
-                if (!Click(string.Join(" ", t.Skip(1)))) Console.WriteLine($"[frame {frame}] click: no active button or toggle '{string.Join(" ", t.Skip(1))}'");
+                if (!Host.Click(string.Join(" ", t.Skip(1)))) Console.WriteLine($"[frame {frame}] click: no active button or toggle '{string.Join(" ", t.Skip(1))}'");
                 Flush();
                 return;
             case "slide":
@@ -74,23 +74,16 @@ public static class Program
         int frames = int.Parse(t[0]);
         var keys = t.Skip(1).Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToList();
         foreach (var k in keys) Host.SetKey(k, true);
+        // The UI axes of the project's input settings: the arrow keys.
+        Host.SetAxis("Horizontal_UI", (keys.Contains(KeyCode.RightArrow) ? 1 : 0) - (keys.Contains(KeyCode.LeftArrow) ? 1 : 0));
+        Host.SetAxis("Vertical_UI", (keys.Contains(KeyCode.UpArrow) ? 1 : 0) - (keys.Contains(KeyCode.DownArrow) ? 1 : 0));
         for (int i = 0; i < frames && !Host.QuitRequested; i++) { Host.Frame(); frame++; Flush(); }
         foreach (var k in keys) Host.SetKey(k, false);
+        Host.SetAxis("Horizontal_UI", 0);
+        Host.SetAxis("Vertical_UI", 0);
     }
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
-
-    // A button or toggle by object name, or else by its label's text (e.g. the language buttons, which are all clones of one prefab).
-    static bool Click(string name)
-    {
-        if (Host.Click(name)) return true;
-        var o = Host.Objects.LastOrDefault(g => g.activeInHierarchy && (g.GetComponent<Button>() != null || g.GetComponent<Toggle>() != null)
-            && g.GetComponentInChildren<Text>()?.text == name);
-        if (o == null) return false;
-        var real = o.name;
-        o.name = "\u0001click";
-        try { return Host.Click(o.name); } finally { if (o) o.name = real; }
-    }
 
     // pad K connect|disconnect, or pad K BUTTON... (held until the next pad K line); sticks LeftStick=X,Y RightStick=X,Y, triggers LeftTrigger=V RightTrigger=V.
     static void Pad(int k, string[] what)

@@ -403,7 +403,7 @@ public class JobTests
         GamePad.SetThumbStick(PlayerIndex.Two, true, 0, 0);
         var mid = (Manager.Game.Player.transform.position + buddy.transform.position) / 2;
         Assert.True(buddy.transform.position.x > 3, "the buddy moves with its stick");
-        Assert.InRange(Vector2.Distance(mid, Scenes.Cam.transform.position), 0f, 0.1f); // a frame's move behind
+        Assert.InRange(Vector2.Distance(mid, Scenes.Cam.transform.position), 0f, 0.01f);
         Pad2("Start");
         Assert.Equal("BuddyPausedPanel", Manager.UI.CurrentPanel.name);
         Play.Click("RemoveBuddyButton");
@@ -597,8 +597,8 @@ public class JobTests
         player = Manager.Game.Player.transform;
         Play.Frames(150, KeyCode.W, KeyCode.D);
         Assert.Equal(Vector2.zero, (Vector2)Scenes.Cam.transform.position);
-        var v = Camera.main.WorldToViewportPoint(player.position); // held at the 5% bounds (a frame's move past them: the stand-in moves bodies after Update)
-        Assert.True(v.x > 0.94f && v.x < 0.96f && v.y > 0.94f && v.y < 0.96f, $"{v.x} {v.y}");
+        var v = Camera.main.WorldToViewportPoint(player.position); // held at the 5% bounds
+        Assert.True(v.x > 0.949f && v.x < 0.951f && v.y > 0.949f && v.y < 0.951f, $"{v.x} {v.y}");
         Play.NoExceptions();
     }
 }

@@ -19,13 +19,9 @@ static class Play
         Scenes.Register();
         data ??= Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Host.Reset(data);
-        var clock = System.Diagnostics.Stopwatch.StartNew();
         Host.Seed(seed);
         Host.LoadScene(scene);
-        // Paced frames count real time from Reset: run the frames the scene's building took at once, so game time and the
-        // real clock (Combat's fire timer) agree from here on.
-        int frames = 0;
-        do { Host.RunFrames(1); frames++; } while (paced && frames < 600 && frames + 1 < clock.Elapsed.TotalSeconds * 60);
+        Host.RunFrames(1);
         return data;
     }
 
@@ -43,12 +39,7 @@ static class Play
     // Clicks an active button or toggle by object name (or label text); fails the test if none.
     public static void Click(string name)
     {
-        if (Host.Click(name)) { Host.RunFrames(1); return; }
-        var o = Host.Objects.LastOrDefault(g => g.activeInHierarchy && (g.GetComponent<Button>() != null || g.GetComponent<Toggle>() != null)
-            && g.GetComponentInChildren<Text>()?.text == name);
-        Assert.True(o != null, "no active button or toggle " + name);
-        var real = o.name; o.name = "\u0001click";
-        try { Host.Click(o.name); } finally { o.name = real; }
+        Assert.True(Host.Click(name), "no active button or toggle " + name);
         Host.RunFrames(1);
     }
 

@@ -28,7 +28,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
 
         public void AddPersistentListener(Object target, string method, object argument = null)
         {

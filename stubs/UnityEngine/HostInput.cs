@@ -24,12 +24,13 @@ namespace UnityEngine
 
         public static bool Click(string objectName)
         {
-            var s = Objects.LastOrDefault(o => o != null && o.name == objectName && o.activeInHierarchy && (o.GetComponent<Button>() != null || o.GetComponent<Toggle>() != null));
+            var clickable = Objects.Where(o => o != null && o.activeInHierarchy && (o.GetComponent<Button>() != null || o.GetComponent<Toggle>() != null)).ToList();
+            var s = clickable.LastOrDefault(o => o.name == objectName) ?? clickable.LastOrDefault(o => o.GetComponentInChildren<Text>()?.text == objectName);
             if (s == null) return false;
             PointerTarget = s;
             var sel = (Selectable)s.GetComponent<Button>() ?? s.GetComponent<Toggle>();
             if (!sel.interactable || !sel.enabled) return true;
-            if (sel is Button b) b.onClick.Invoke(); else ((Toggle)sel).isOn = !((Toggle)sel).isOn;
+            Call(() => { if (sel is Button b) b.onClick.Invoke(); else ((Toggle)sel).isOn = !((Toggle)sel).isOn; });
             return true;
         }
     }
