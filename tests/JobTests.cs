@@ -148,23 +148,34 @@ public class JobTests
         for (int w = Survival.Wave, i = 0; i < 20 && Survival.Wave == w; i++) KillAll();
     }
 
+    // Holds the trigger, aiming each frame at the nearest live alien or spawner, until done (or 5 s pass).
+    static void ShootUntil(System.Func<bool> done)
+    {
+        Host.SetKey(KeyCode.Mouse0, true);
+        for (int i = 0; i < 300 && !done(); i++)
+        {
+            var near = Alien.Aliens.Concat<Actor>(AlienSpawner.Spawners).Where(a => !a.IsDead).OrderBy(a => a.transform.position.magnitude).FirstOrDefault();
+            if (near) Play.Aim(near.transform.position.x, near.transform.position.y);
+            Host.RunFrames(1);
+        }
+        Host.SetKey(KeyCode.Mouse0, false);
+    }
+
     [Fact] // 6
     public void SurvivalWaves()
     {
-        Play.Start("survival", paced: false);
+        Play.Start("survival");
         Play.Frames(2);
         Assert.Equal((1, 2, "Wave: 1"), (Survival.Wave, AlienSpawner.NumSpawners, Play.Text("Wave")));
-        Play.Frames(200);
-        Assert.True(Alien.NumAliens > 0, "the spawners spawn aliens");
-        AlienSpawner.Spawners[0].Kill();
+        ShootUntil(() => AlienSpawner.Spawners.Any(s => s.IsDead));
         Play.Frames(40);
         Assert.Equal((1, 1, "1"), (Survival.Wave, AlienSpawner.NumSpawners, Play.Text("SpawnersDestroyed")));
         Assert.InRange(Play.Find<Slider>("Sldr_WaveProgress").value, 0.5f, 1f);
-        AlienSpawner.Spawners[0].Kill();
-        Play.Frames(40);
-        Assert.Equal(1, Survival.Wave);
-        ClearWave();
-        Assert.Equal((2, "Wave: 2"), (Survival.Wave, Play.Text("Wave")));
+        for (int i = 0; i < 180 && Alien.NumAliens == 0; i++) Play.Frames(1);
+        Assert.True(Alien.NumAliens > 0, "the spawner spawns aliens");
+        ShootUntil(() => Survival.Wave > 1);
+        Play.Frames(2);
+        Assert.Equal((2, "Wave: 2", "2"), (Survival.Wave, Play.Text("Wave"), Play.Text("SpawnersDestroyed")));
         Assert.True(AlienSpawner.NumSpawners > 0 && Survival.TotalNumEnemiesKilled > 0);
         Assert.Equal(Survival.TotalNumEnemiesKilled.ToString(), Play.Text("AliensKilled"));
         Play.NoExceptions();
@@ -330,9 +341,7 @@ public class JobTests
         var p = Manager.Game.Player;
         Object.Instantiate(Prefabs.AlienBullet, p.transform.position + new Vector3(1.5f, 0), Quaternion.AngleAxis(90, Vector3.forward));
         Play.Frames(30);
-        Assert.Equal((100f, 45f), (p.Health, p.Armor));
-        p.Hurt(50);
-        Assert.Equal((95f, 0f), (p.Health, p.Armor));
+        Assert.Equal((100f, 45f), (p.Health, p.Armor));   // the armor takes the hit (RuleTests: the rest of the damage rules)
         Play.Frames(200);
         var spawner = AlienSpawner.Spawners[0];
         var alien = Alien.Aliens[0];

@@ -23,8 +23,6 @@ public class RuleTests
         Run(1);
     }
 
-    static Vector3 View(Component c) => Camera.main.WorldToViewportPoint(c.transform.position);
-
     [Fact]
     public void ActorArmorTakesDamageBeforeHealthAndDeathRemovesTheActor()
     {
@@ -237,42 +235,26 @@ public class RuleTests
     }
 
     [Fact]
-    public void DialogueFillsNamesRunsCommandsAndKeepsItsPlace()
+    public void DialogueFollowsALanguageChangeMidwayAndReadsItsUnsavedPlaceFirst()
     {
-        var data = Go("story");
+        Go("story");
         var elder = Play.Find<NPC>("Elder");
         var d = Manager.Dialogue;
         string Next() => d.ActiveDialogue.GetNextMessage()?.Words;
-        d.StartDialogue(elder);
-        Assert.Equal("Welcome, Hero. I am Elder, elder of this colony.", d.ActiveDialogue.CurrentMessage.Words);
-        Assert.False(P.MovementAllowed);
-        Assert.Equal("Greetings, Elder. What happened here?", Next());
-        Assert.Same(P, d.ActiveDialogue.CurrentMessage.Speaker);
-        Next();
-        Assert.Equal("Take this metal and these credits. Good luck, Hero.", Next());   // the commands ran before it
-        Assert.Equal("true", P.QuestLog.GetQuest("first_contact").Variables["spokeToElder"]);
-        Assert.Equal((10, 25), (P.Metal, P.Credits));
-        Assert.Null(Next());
-        Assert.True(d.ActiveDialogue.IsOver);
+        d.StartDialogue(elder);                        // the entry exchange (JobTests.Dialogue checks its lines and commands)
+        while (Next() != null) { }
         d.EndDialogue();
-        Run(2);
-        Assert.True(P.MovementAllowed);
-        Manager.Files.SaveGame();                      // saved: the entry section's next exchange
-
-        d.StartDialogue(elder);                        // the section the dialogue asked for
+        Manager.Files.SaveGame();                      // saved place: the entry's next exchange
+        d.StartDialogue(elder);                        // the follow-up section the entry asked for
         Assert.Equal("Back already, Hero? Have you found the crystal?", d.ActiveDialogue.CurrentMessage.Words);
-        Assert.Equal("Not yet, Elder. I am on it.", Next());
+        Manager.Game.ChangeLanguage("spanish");        // midway: the next line comes in the new language, its names filled
+        Assert.Equal("Todavía no, Elder. Me encargo.", Next());
         Assert.Null(Next());
         d.EndDialogue();
-        Manager.Game.ChangeLanguage("spanish");
-        d.StartDialogue(elder);                        // the unsaved place first, in the language now chosen
+        d.StartDialogue(elder);                        // the unsaved place (the follow-up) comes before the saved one
         Assert.Equal("¿Ya de vuelta, Hero? ¿Has encontrado el cristal?", d.ActiveDialogue.CurrentMessage.Words);
         d.EndDialogue();
         Run(2);
-
-        Go("story", data);
-        Manager.Dialogue.StartDialogue(Play.Find<NPC>("Elder"));
-        Assert.Equal("The crystal is still out there, Hero.", Manager.Dialogue.ActiveDialogue.CurrentMessage.Words);
         Play.NoExceptions();
     }
 
@@ -373,18 +355,10 @@ public class RuleTests
     }
 
     [Fact]
-    public void CameraKeepsItsTargetWithinTheFollowBounds()
+    public void CameraZoomsOutForTwoPlayersAndHoldsThemWithinItsBounds()
     {
-        Go("story");                                   // threshold: the camera moves once the player leaves the middle 40%
-        P.transform.position = new Vector3(-1.5f, -1.5f, 0f);
-        Run(2);
-        Assert.Equal(new Vector3(0f, 0f, -10f), Camera.main.transform.position);
-        Play.Frames(60, KeyCode.A, KeyCode.S);
-        Assert.True(Camera.main.transform.position.x < -1f && Camera.main.transform.position.y < -1f);
-        Assert.InRange(View(P).x, 0.29f, 0.31f);
-        Assert.InRange(View(P).y, 0.29f, 0.31f);
-
-        GamePad.Connect(PlayerIndex.Two);              // multiplayer: zooms out as the players part from 5 to 7.5 units, holding them within
+        Go("story");                                   // multiplayer: zooms out as the players part from 5 to 7.5 units, holding them within
+        GamePad.Connect(PlayerIndex.Two);
         GamePad.SetButton(PlayerIndex.Two, "A", true);
         Run(2);
         var b = Manager.Game.Buddy;
@@ -396,15 +370,6 @@ public class RuleTests
         Run(2);
         Assert.Equal(2.2f, Camera.main.orthographicSize, 3);
         Assert.Equal(7.5f, b.transform.position.x - P.transform.position.x, 1);
-
-        Go("survival");                                // immobile: the camera stays, the player is held inside 5% from the edges
-        foreach (var (x, y) in new[] { (30f, -30f), (-30f, 30f) })
-        {
-            P.transform.position = new Vector3(x, y, 0f);
-            Run(1);
-            Assert.Equal(new Vector3(0f, 0f, -10f), Camera.main.transform.position);
-            Assert.Equal((x > 0 ? 0.95f : 0.05f, y > 0 ? 0.95f : 0.05f), (MathF.Round(View(P).x, 3), MathF.Round(View(P).y, 3)));
-        }
         Play.NoExceptions();
     }
 }

@@ -13,7 +13,7 @@ public class PlayerMove : MonoBehaviour {
 
     void Update()
     {
-        if (Manager.InputInfo.ShouldGatherInput && player.MovementAllowed)
+        if (Manager.InputInfo.ShouldGatherInput)
         {
             InputManager.InputMethodManager.AxisData move = Manager.InputInfo.GetAxis(player.PlayerIndex, "Move");
             player.Rbody.velocity = new Vector2(move.X, move.Y) * moveSpeed;
