@@ -127,7 +127,7 @@ namespace UnityEngine
         {
             int open = e.IndexOf('(');
             string method = open < 0 ? e : e.Substring(0, open);
-            object arg = open < 0 ? null : int.TryParse(e.Substring(open + 1, e.Length - open - 2), out var i) ? i : e.Substring(open + 1, e.Length - open - 2);
+            object arg = open < 0 ? null : (object)int.Parse(e.Substring(open + 1, e.Length - open - 2));
             bool received = false;
             foreach (var mb in gameObject.components.OfType<MonoBehaviour>().ToArray())
                 received |= Host.Send(mb, method, arg, arg?.GetType());
