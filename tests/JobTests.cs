@@ -122,6 +122,12 @@ public class JobTests
         Play.Frames(1, KeyCode.Return);
         Assert.True(input.GetButtonDown("Submit"));
         Assert.Equal((InputManager.InputMethod.MouseAndKeyboard, "KeyEnter"), (input.CurrentInputMethod, hint.sprite.name));
+        Play.Click("SettingsButton");
+        GamePad.SetButton(PlayerIndex.One, "B", true);
+        Play.Frames(1);
+        GamePad.SetButton(PlayerIndex.One, "B", false);
+        Play.Frames(1);
+        Assert.Equal(("MenuPanel", "PadA"), (Manager.UI.CurrentPanel.name, hint.sprite.name));
         Play.Click("SurvivalButton");
         var p = Manager.Game.Player.transform;
         Play.Frames(30, KeyCode.D);
@@ -262,8 +268,8 @@ public class JobTests
     public void Boss()
     {
         Play.Start("survival", paced: false);
-        while (Survival.Wave < 5) ClearWave();
-        Assert.True(Survival.IsBossWave && Play.Object("BossSpawner(Clone)"));
+        for (int i = 0; i < 10 && Survival.Wave < 5; i++) ClearWave();
+        Assert.True(Survival.Wave == 5 && Survival.IsBossWave && Play.Object("BossSpawner(Clone)"));
         Play.Frames(150);
         var boss = BossSpawner.Boss;
         Assert.True(boss && !Play.Object("BossSpawner(Clone)"));
@@ -299,38 +305,48 @@ public class JobTests
         }
     }
 
+    // Pauses, opens Settings and closes it with Cancel, then resumes: the HUD is closed and opened again.
+    static void VisitSettings()
+    {
+        Play.Press(KeyCode.Escape);
+        Play.Click("SettingsButton");
+        Play.Press(KeyCode.Escape);
+        Play.Click("ResumeButton");
+    }
+
     [Fact] // 10
     public void PowerUpsAndAugments()
     {
         Play.Start("survival", paced: false);
+        Survival.maxNumberOfAliensAtOnce = 0; // no alien fire: only the power-up changes the player
         var p = Manager.Game.Player;
         float Stat(Augment.Target t) => t switch { Augment.Target.MaxHealth => p.MaxHealth, Augment.Target.MaxArmor => p.MaxArmor,
             Augment.Target.RateOfFire => p.Combat.rateOfFire, Augment.Target.MoveSpeed => p.Movement.moveSpeed,
             Augment.Target.HealthRegen => p.HealthRegen, _ => p.ArmorRegen };
-        var targets = new[] { Augment.Target.MaxHealth, Augment.Target.MaxArmor, Augment.Target.RateOfFire, Augment.Target.MoveSpeed, Augment.Target.HealthRegen, Augment.Target.ArmorRegen };
-        var before = targets.Select(Stat).ToArray();
+        VisitSettings();
         PowerUp pu = null;
         for (int i = 0; i < 3600 && !(pu = Play.Find<PowerUp>()); i++) Play.Frames(1);
         Assert.True(pu, "a power-up appeared");
-        var timed = pu.augments.Where(a => a.desiredDuration > 0).ToList();
+        var names = pu.augments.Where(a => a.desiredDuration > 0).Select(a => a.desiredName).ToList();
+        var before = System.Enum.GetValues<Augment.Target>().ToDictionary(t => t, Stat);
         WalkTo(p.transform, pu.transform.position, () => !pu);
         Assert.False(pu);
         Play.Frames(12);
-        var augs = p.Augments.ToList();
-        Assert.Equal(timed.Select(a => a.desiredName), augs.Select(a => a.Name));
-        foreach (var a in augs) Assert.Equal(before[System.Array.IndexOf(targets, a.TargetField)] + a.Mod, Stat(a.TargetField), 0.001f);
-        var infos = Host.Objects.Select(o => o ? o.GetComponent<AugmentInfo>() : null).Where(i => i != null).ToList();
+        var augs = p.Augments.Where(a => names.Contains(a.Name)).ToList();
+        Assert.Equal(names, augs.Select(a => a.Name));
+        foreach (var a in augs) Assert.Equal(before[a.TargetField] + a.Mod, Stat(a.TargetField), 0.001f);
+        var infos = Host.Objects.Select(o => o ? o.GetComponent<AugmentInfo>() : null).Where(i => i != null && augs.Contains(i.Augment)).ToList();
         Assert.Equal(augs.Select(a => a.Icon.name), infos.Select(i => i.icon.sprite.name));
         Assert.All(infos, i => Assert.InRange(i.durationSlider.value, i.Augment.RemainingSeconds - 0.2f, i.Augment.RemainingSeconds + 0.2f));
         Assert.All(infos, i => Assert.InRange(i.durationSlider.value, 1f, i.Augment.Duration - 0.1f));
-        Play.Frames((int)(timed.Max(a => a.desiredDuration) * 60) + 10);
-        Assert.Empty(p.Augments);
-        Assert.DoesNotContain(Host.Objects, o => o && o.GetComponent<AugmentInfo>() != null);
-        Assert.Equal(before, targets.Select(Stat).ToArray());
+        Play.Frames((int)(augs.Max(a => a.Duration) * 60) + 10);
+        Assert.DoesNotContain(p.Augments, a => augs.Contains(a));
+        Assert.DoesNotContain(infos, i => i);
+        foreach (var a in augs) Assert.Equal(before[a.TargetField], Stat(a.TargetField), 0.001f);
         Object.Instantiate(Prefabs.SlowBullet, p.transform.position + new Vector3(1.5f, 0), Quaternion.AngleAxis(90, Vector3.forward));
         Play.Frames(30);
         Assert.Equal("Slowed", Assert.Single(p.Augments).Name);
-        Assert.Equal(before[3] - 2, p.Movement.moveSpeed);
+        Assert.Equal(before[Augment.Target.MoveSpeed] - 2, p.Movement.moveSpeed);
         Play.NoExceptions();
     }
 
@@ -496,6 +512,7 @@ public class JobTests
     public void Quests()
     {
         var data = Play.Start("story", paced: false);
+        VisitSettings();
         var q = TakeQuest();
         Play.Frames(5);
         Assert.True(q.IsTracked && Manager.Game.Player.QuestLog.TrackedQuests.Contains(q));
@@ -549,7 +566,7 @@ public class JobTests
     [Fact] // 18
     public void AudioFollowsSettings()
     {
-        Play.Start("main", paced: false);
+        var data = Play.Start("main", paced: false);
         var m = Audio.Music;
         Assert.Equal(("Theme", true, 1f), (m.clip.name, m.isPlaying, m.volume));
         Play.Click("SettingsButton");
@@ -566,9 +583,20 @@ public class JobTests
         Assert.True(m.isPlaying && m.volume < 0.3f, "fades out");
         Play.Frames(55);
         Assert.False(m.isPlaying);
+        Play.Start("main", data, paced: false);
+        m = Audio.Music;
         Play.Click("SettingsButton");
         Play.Click("MuteMusic");
         Play.Click("AcceptButton");
+        Play.Frames(60);
+        Assert.True(m.isPlaying);
+        Assert.Equal(0.3f, m.volume, 0.001f);
+        Play.Click("SettingsButton");
+        Play.Click("MuteMusic");
+        Play.Click("MuteMusic");
+        Play.Find<Slider>("MusicVolume").value = 0.2f;
+        Play.Frames(1);
+        Play.Press(KeyCode.Escape);
         Play.Frames(60);
         Assert.True(m.isPlaying);
         Assert.Equal(0.3f, m.volume, 0.001f);

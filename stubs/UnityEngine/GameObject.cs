@@ -120,6 +120,8 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Host.Run(this, routine, null);
         public Coroutine StartCoroutine(string methodName) =>
             Host.Run(this, Host.Method(GetType(), methodName)?.Invoke(this, null) as IEnumerator, methodName);
+        public Coroutine StartCoroutine(string methodName, object value) =>
+            Host.Run(this, Host.Method(GetType(), methodName)?.Invoke(this, new[] { value }) as IEnumerator, methodName);
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
         public void StopCoroutine(string methodName) { foreach (var c in Host.routines) if (c.owner == this && c.name == methodName) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in Host.routines) if (c.owner == this) c.done = true; }

@@ -26,6 +26,7 @@ public class AudioManager : Manager
 	private AudioClip currentSong;
 
     private bool musicIsTransitioning = false;
+    private bool musicIsFadingOut = false;
 	private float fadeSpeed = 4f;
 
 	public AudioSource Music { get; private set; }
@@ -149,10 +150,11 @@ public class AudioManager : Manager
 		Music.volume = desiredMusicVolume;
         Music.loop = true;
 
+        currentSong = musicClips.themeSong;
+        Music.clip = currentSong;
+
         if (desiredMusicOn)
         {
-            currentSong = musicClips.themeSong;
-            Music.clip = currentSong;
             this.Play();
         }
 
@@ -172,7 +174,7 @@ public class AudioManager : Manager
 	/// </summary>
 	public void Play()
 	{
-		StartCoroutine(PlayMusic(null));
+		StartCoroutine("PlayMusic", null);
 	}
 
 	/// <summary>
@@ -181,7 +183,7 @@ public class AudioManager : Manager
 	/// <param name="finishAction">Finish action to invoke.</param>
 	public void Play(Action finishAction)
 	{
-		StartCoroutine(PlayMusic(finishAction));
+		StartCoroutine("PlayMusic", finishAction);
 	}
 
 	/// <summary>
@@ -189,7 +191,7 @@ public class AudioManager : Manager
 	/// </summary>
 	public void Pause()
 	{
-		StartCoroutine(PauseMusic(null));
+		StartCoroutine("PauseMusic", null);
 	}
 
 	/// <summary>
@@ -198,7 +200,7 @@ public class AudioManager : Manager
 	/// <param name="finishAction">Finish action to invoke.</param>
 	public void Pause(Action finishAction)
 	{
-		StartCoroutine(PauseMusic(finishAction));
+		StartCoroutine("PauseMusic", finishAction);
 	}
 
 	/// <summary>
@@ -226,6 +228,9 @@ public class AudioManager : Manager
 
 	private IEnumerator PlayMusic(Action finishAction)
 	{
+		// An unmute cancels a fade-out that is still running.
+		if (musicIsFadingOut) { StopCoroutine("PauseMusic"); musicIsTransitioning = musicIsFadingOut = false; }
+
 		// Cancel if the song is already playing. We don't want to play the song twice.
 		if (Music.isPlaying) { yield break; }
 
@@ -257,13 +262,16 @@ public class AudioManager : Manager
 
 	private IEnumerator PauseMusic(Action finishAction)
 	{
+		// A mute cancels a fade-in that is still running.
+		if (musicIsTransitioning && !musicIsFadingOut) { StopCoroutine("PlayMusic"); musicIsTransitioning = false; }
+
 		// Cancel if the song isn't playing. There's nothing to pause if it's not playing.
 		if (!Music.isPlaying) { yield break; }
 		
 		// Cancel if the song is already on the track of fading out.
 		if (!musicIsTransitioning)
 		{
-			musicIsTransitioning = true;
+			musicIsTransitioning = musicIsFadingOut = true;
 			StopCoroutine("PlayMusic");
 
 			while (Music.volume != 0)
@@ -278,7 +286,7 @@ public class AudioManager : Manager
 				yield return null;
 			}
 
-			musicIsTransitioning = false;
+			musicIsTransitioning = musicIsFadingOut = false;
 			Music.Pause();
 
 			if (finishAction != null) { finishAction(); }

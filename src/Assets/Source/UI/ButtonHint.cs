@@ -18,6 +18,7 @@ public class ButtonHint : MonoBehaviour
     void OnEnable()
     {
         Manager.InputInfo.OnInputMethodChanged += SetSprite;
+        SetSprite();
     }
 
     void OnDisable()

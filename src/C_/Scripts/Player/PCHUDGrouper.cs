@@ -131,6 +131,12 @@ public class PCHUDGrouper : MonoBehaviour
 		canvasGroup = GetComponent<CanvasGroup>();
 	}
 
+	private void OnEnable()
+	{
+		if (attachedTo != null)
+			StartCoroutine(UpdateAugmentsDisplay());
+	}
+
 	private void Update()
 	{
 		if (attachedTo != null && attachedTo.isActiveAndEnabled)

@@ -67,11 +67,13 @@ public class SettingsPanel : TabbedPanel
 	private void OnEnable()
 	{
 		OnTabChanged += SetupTabRefs;
+		OnRemovedWithCancel += cancelButton.onClick.Invoke;
 	}
 
 	private void OnDisable()
 	{
 		OnTabChanged -= SetupTabRefs;
+		OnRemovedWithCancel -= cancelButton.onClick.Invoke;
 	}
 
 	protected override void Start()
