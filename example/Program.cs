@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using XInputDotNetPure;
 
@@ -117,7 +118,8 @@ public static class Program
 
     static string V(Vector3 v) => $"({v.x:0.##}, {v.y:0.##})";
 
-    // What a player sees: open panels, the canvas' texts, sliders, toggles and images, the actors, power-ups and the music.
+    // What a player sees: open panels, the canvas' texts, sliders, toggles and images (and the selected control), the camera,
+    // the background, the aim lines, the actors, power-ups and the music.
     static void Show()
     {
         Console.WriteLine($"== frame {frame} (t {Time.time:0.00}s{(Time.timeScale == 0 ? ", time stopped" : "")}) scene {Host.CurrentScene} ==");
@@ -126,6 +128,12 @@ public static class Program
             + (Manager.UI?.CurrentPanel != null ? $" (current {Manager.UI.CurrentPanel.name})" : ""));
         var canvas = GameObject.Find("Canvas");
         if (canvas) foreach (Transform c in canvas.transform) Ui(c, "  ");
+        if (Camera.main != null)
+            Console.WriteLine($"camera at {V(Camera.main.transform.position)} size {Camera.main.orthographicSize:0.##}");
+        var bg = live.FirstOrDefault(o => o.name == "Background")?.GetComponent<SpriteRenderer>();
+        if (bg != null) Console.WriteLine($"background alpha {bg.color.a:0.##}");
+        if (Manager.Game?.playerAimLine != null)
+            Console.WriteLine($"aim lines: player {(Manager.Game.playerAimLine.activeInHierarchy ? "shown" : "hidden")}, buddy {(Manager.Game.buddyAimLine.activeInHierarchy ? "shown" : "hidden")}");
         foreach (var o in live)
         {
             var a = o.GetComponent<Actor>();
@@ -156,6 +164,7 @@ public static class Program
         var sel = (Selectable)o.GetComponent<Button>() ?? (Selectable)tg ?? s;
         if (sel is Button) parts.Add($"button \"{o.GetComponentInChildren<Text>()?.text}\"");
         if (sel != null && !sel.interactable) parts.Add("(disabled)");
+        if (sel != null && EventSystem.current?.currentSelectedGameObject == o) parts.Add("[selected]");
         var anim = o.GetComponent<Animator>();
         if (anim != null && !string.IsNullOrEmpty(anim.CurrentState)) parts.Add("anim " + anim.CurrentState);
         bool shown = parts.Count > 0 || o.tag == "Panel";

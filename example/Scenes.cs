@@ -27,23 +27,23 @@ public static partial class Prefabs
 
         var cp = Scenes.Panel<ConfirmationPanel>(null, "ConfirmationPanel");
         cp.infoTag = Scenes.Label(cp.transform, "Info", "");
-        cp.yes = Scenes.Button(cp.transform, "YesButton", "$yes");
-        cp.no = Scenes.Button(cp.transform, "NoButton", "$no");
+        cp.yes = Scenes.Button(cp.transform, "YesButton", "$yes").At(-80, -40);
+        cp.no = Scenes.Button(cp.transform, "NoButton", "$no").At(80, -40);
         cp.firstSelected = cp.yes;
         Confirmation = cp.gameObject;
 
         var pp = Scenes.Panel<Panel>(null, "PausedPanel");
         Scenes.Label(pp.transform, "PausedTitle", "$paused", FontSize.XL, FontType.Title);
-        pp.firstSelected = Scenes.Button(pp.transform, "ResumeButton", "$resume", ("Unpause", null));
-        Scenes.Button(pp.transform, "SaveButton", "$saveGame").onClick.AddPersistentListener(files, "SaveGame");
-        Scenes.Button(pp.transform, "SettingsButton", "$settings", ("MakePanel", "settings"));
-        Scenes.Button(pp.transform, "QuitButton", "$quitToMain", ("QuitToMainMenu", null));
+        pp.firstSelected = Scenes.Button(pp.transform, "ResumeButton", "$resume", ("Unpause", null)).At(0, 60);
+        Scenes.Button(pp.transform, "SaveButton", "$saveGame").At(0, 20).onClick.AddPersistentListener(files, "SaveGame");
+        Scenes.Button(pp.transform, "SettingsButton", "$settings", ("MakePanel", "settings")).At(0, -20);
+        Scenes.Button(pp.transform, "QuitButton", "$quitToMain", ("QuitToMainMenu", null)).At(0, -60);
         Paused = pp.gameObject;
 
         var bp = Scenes.Panel<Panel>(null, "BuddyPausedPanel");
         Scenes.Label(bp.transform, "PausedTitle", "$paused", FontSize.XL, FontType.Title);
-        bp.firstSelected = Scenes.Button(bp.transform, "ResumeButton", "$resume", ("Unpause", null));
-        Scenes.Button(bp.transform, "RemoveBuddyButton", "$removeBuddy", ("RemoveBuddy", null));
+        bp.firstSelected = Scenes.Button(bp.transform, "ResumeButton", "$resume", ("Unpause", null)).At(0, 20);
+        Scenes.Button(bp.transform, "RemoveBuddyButton", "$removeBuddy", ("RemoveBuddy", null)).At(0, -20);
         BuddyPaused = bp.gameObject;
 
         Settings = MakeSettings();
@@ -64,8 +64,8 @@ public static partial class Prefabs
         sp.spawnersDestroyedCounter = Scenes.Label(sp.transform, "SpawnersDestroyedCounter", "0");
         Scenes.Label(sp.transform, "EnemiesKilledLabel", "$aliensKilled");
         sp.enemiesKilledCounter = Scenes.Label(sp.transform, "EnemiesKilledCounter", "0");
-        sp.firstSelected = Scenes.Button(sp.transform, "RestartButton", "$restart", ("RestartSurvivalGame", null), ("X", null));
-        Scenes.Button(sp.transform, "QuitButton", "$quitToMain", ("QuitToMainMenu", null));
+        sp.firstSelected = Scenes.Button(sp.transform, "RestartButton", "$restart", ("RestartSurvivalGame", null), ("X", null)).At(-80, -160);
+        Scenes.Button(sp.transform, "QuitButton", "$quitToMain", ("QuitToMainMenu", null)).At(80, -160);
         SurvivalSummary = sp.gameObject;
 
         var dp = Scenes.Panel<DialoguePanel>(null, "DialoguePanel");
@@ -103,31 +103,31 @@ public static partial class Prefabs
         Scenes.Label(t, "SettingsTitle", "$settings", FontSize.XL, FontType.Title);
         p.contentBackground = Scenes.Image(t, "ContentBackground");
         p.tabButtonsGrouper = Scenes.Ui(t, "TabButtons");
-        var audioTab = Scenes.Button(p.tabButtonsGrouper.transform, "AudioTab", "$audio");
-        var gameTab = Scenes.Button(p.tabButtonsGrouper.transform, "GameTab", "$game");
+        var audioTab = Scenes.Button(p.tabButtonsGrouper.transform, "AudioTab", "$audio").At(-80, 200);
+        var gameTab = Scenes.Button(p.tabButtonsGrouper.transform, "GameTab", "$game").At(80, 200);
         p.panelContent = Scenes.Ui(t, "PanelContent");
         var ac = Scenes.Ui(p.panelContent.transform, "AudioContent").transform;
         var a = p.audioSettings = new SettingsPanel.Audio();
         Scenes.Label(ac, "MasterVolumeLabel", "$masterVolume");
-        a.masterVolumeSlider = Scenes.Slider(ac, "MasterVolume");
+        a.masterVolumeSlider = Scenes.Slider(ac, "MasterVolume").At(80, 120);
         Scenes.Label(ac, "MusicVolumeLabel", "$musicVolume");
-        a.musicVolumeSlider = Scenes.Slider(ac, "MusicVolume");
+        a.musicVolumeSlider = Scenes.Slider(ac, "MusicVolume").At(80, 80);
         Scenes.Label(ac, "SoundVolumeLabel", "$soundVolume");
-        a.soundVolumeSlider = Scenes.Slider(ac, "SoundVolume");
+        a.soundVolumeSlider = Scenes.Slider(ac, "SoundVolume").At(80, 40);
         Scenes.Label(ac, "MuteMusicLabel", "$mute");
-        a.musicMuteToggle = Scenes.Toggle(ac, "MuteMusic");
+        a.musicMuteToggle = Scenes.Toggle(ac, "MuteMusic").At(80, 0);
         Scenes.Label(ac, "MuteSoundLabel", "$mute");
-        a.soundMuteToggle = Scenes.Toggle(ac, "MuteSound");
+        a.soundMuteToggle = Scenes.Toggle(ac, "MuteSound").At(80, -40);
         var gc = Scenes.Ui(p.panelContent.transform, "GameContent").transform;
         Scenes.Label(gc, "ShowAimLineLabel", "$showAimLine");
-        p.gameSettings = new SettingsPanel.Game { showAimLine = Scenes.Toggle(gc, "ShowAimLine"),
-            localizationButton = Scenes.Button(gc, "LanguageButton", "$language", ("MakePanel", "language selection")) };
+        p.gameSettings = new SettingsPanel.Game { showAimLine = Scenes.Toggle(gc, "ShowAimLine").At(80, 120),
+            localizationButton = Scenes.Button(gc, "LanguageButton", "$language", ("MakePanel", "language selection")).At(80, 80) };
         p.tabs = new[] {
             new TabbedPanel.Tab { name = "audio", showsContent = audioTab, content = ac.gameObject, firstSelected = a.masterVolumeSlider },
             new TabbedPanel.Tab { name = "game", showsContent = gameTab, content = gc.gameObject, firstSelected = p.gameSettings.showAimLine } };
-        p.acceptButton = Scenes.Button(t, "AcceptButton", "$accept", ("SaveSettings", null), ("X", null));
-        p.revertButton = Scenes.Button(t, "RevertButton", "$revert", ("RevertSettings", null));
-        p.cancelButton = Scenes.Button(t, "CancelButton", "$cancel", ("RevertSettings", null), ("X", null));
+        p.acceptButton = Scenes.Button(t, "AcceptButton", "$accept", ("SaveSettings", null), ("X", null)).At(-160, -200);
+        p.revertButton = Scenes.Button(t, "RevertButton", "$revert", ("RevertSettings", null)).At(0, -200);
+        p.cancelButton = Scenes.Button(t, "CancelButton", "$cancel", ("RevertSettings", null), ("X", null)).At(160, -200);
         p.firstSelected = audioTab;
         Scenes.Hint(t, "submit");
         Scenes.Hint(t, "cancel");
@@ -152,6 +152,7 @@ public static partial class Scenes
     public static Transform Common(GameManager.GameMode mode)
     {
         Prefabs.Ensure();
+        new GameObject("EventSystem").AddComponent<EventSystem>();   // first: it moves the selection before the game's Update reads it
         var m = new GameObject("Managers");
         m.AddComponent<Manager>();
         var ui = m.AddComponent<UIManager>();
@@ -185,7 +186,6 @@ public static partial class Scenes
         m.AddComponent<DialogueManager>();
 
         var canvas = Ui(null, "Canvas", true);
-        new GameObject("EventSystem").AddComponent<EventSystem>();
         Cam = Obj("Main Camera", null, "MainCamera");
         Cam.transform.position = new Vector3(0, 0, -10);
         Cam.AddComponent<Camera>();
@@ -201,12 +201,12 @@ public static partial class Scenes
         var grouper = Ui(menu, "ButtonGrouper").AddComponent<Animator>();
         grouper.AddState("Enter", "enter", null, 0.5f);
         var g = grouper.transform;
-        var first = Button(g, "SurvivalButton", "$survival", ("LoadScene", "survival"));
-        Button(g, "StoryButton", "$story", ("LoadScene", "story"));
-        Button(g, "SettingsButton", "$settings", ("MakePanel", "settings"));
-        Button(g, "QuitButton", "$quit", ("QuitGame", null));
+        var first = Button(g, "SurvivalButton", "$survival", ("LoadScene", "survival")).At(0, 60);
+        Button(g, "StoryButton", "$story", ("LoadScene", "story")).At(0, 20);
+        Button(g, "SettingsButton", "$settings", ("MakePanel", "settings")).At(0, -20);
+        Button(g, "QuitButton", "$quit", ("QuitGame", null)).At(0, -60);
         menu.GetComponent<Panel>().firstSelected = first;
-        var start = Button(menu, "StartButton", "$pressStart").gameObject.AddComponent<StartButton>();
+        var start = Button(menu, "StartButton", "$pressStart").At(0, -200).gameObject.AddComponent<StartButton>();
         start.titleAnim = title;
         start.buttonGrouperAnim = grouper;
         Hint(menu, "submit");
@@ -287,6 +287,13 @@ public static partial class Scenes
         s.fillRect = (RectTransform)fill.transform;
         s.maxValue = max;
         return s;
+    }
+
+    // Where a control sits on the canvas, in pixels from its centre: the UI axes move the selection by it.
+    public static T At<T>(this T c, float x, float y) where T : Component
+    {
+        c.transform.localPosition = new Vector3(x, y);
+        return c;
     }
 
     public static Toggle Toggle(Transform parent, string name) => Ui(parent, name).AddComponent<Toggle>();

@@ -2,6 +2,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using XInputDotNetPure;
 using Xunit;
@@ -123,12 +124,16 @@ public class JobTests
         Assert.True(input.GetButtonDown("Submit"));
         Assert.Equal((InputManager.InputMethod.MouseAndKeyboard, "KeyEnter"), (input.CurrentInputMethod, hint.sprite.name));
         Play.Click("SettingsButton");
-        GamePad.SetButton(PlayerIndex.One, "B", true);
-        Play.Frames(1);
-        GamePad.SetButton(PlayerIndex.One, "B", false);
-        Play.Frames(1);
+        void Pad1(string button) { GamePad.SetButton(PlayerIndex.One, button, true); Play.Frames(1); GamePad.SetButton(PlayerIndex.One, button, false); Play.Frames(1); }
+        Pad1("B");
         Assert.Equal(("MenuPanel", "PadA"), (Manager.UI.CurrentPanel.name, hint.sprite.name));
-        Play.Click("SurvivalButton");
+        Pad1("DPad_Down");                             // nothing selected: the menu's first button
+        Pad1("DPad_Down");
+        Assert.Equal("StoryButton", EventSystem.current.currentSelectedGameObject.name);
+        Pad1("DPad_Up");
+        Pad1("A");
+        Play.Frames(1);
+        Assert.Equal("survival", Host.CurrentScene);
         var p = Manager.Game.Player.transform;
         Play.Frames(30, KeyCode.D);
         Assert.InRange(p.position.x, 1f, 3f);

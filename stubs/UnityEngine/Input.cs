@@ -1,6 +1,8 @@
 // Stands in for Unity's Input, KeyCode and Cursor: state fed by the host (HostInput.cs), snapshot at the start of each frame.
+// Connected gamepads count as Unity counts joysticks: their buttons for anyKey, their D-pad and left stick on the UI axes.
 using System;
 using System.Collections.Generic;
+using XInputDotNetPure;
 
 namespace UnityEngine
 {
@@ -32,11 +34,25 @@ namespace UnityEngine
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float> { ["Horizontal_UI"] = 0, ["Vertical_UI"] = 0 };
         static HashSet<KeyCode> frameKeys = new HashSet<KeyCode>();
         static bool[] frameMouse = new bool[3], prevMouse = new bool[3];
+        static bool padButton;
+        internal static bool padSubmit;
+        static float padX, padY;
 
         internal static void BeginFrame()
         {
             frameKeys = new HashSet<KeyCode>(keys);
             prevMouse = frameMouse; frameMouse = (bool[])mouse.Clone();
+            padButton = padSubmit = false; padX = padY = 0;
+            foreach (PlayerIndex i in Enum.GetValues(typeof(PlayerIndex)))
+            {
+                var s = GamePad.GetState(i);
+                if (!s.IsConnected) continue;
+                var b = s.Buttons;
+                padSubmit |= b.A == ButtonState.Pressed;
+                padButton |= Array.IndexOf(new[] { b.A, b.B, b.X, b.Y, b.Start, b.Back, b.LeftShoulder, b.RightShoulder, b.LeftStick, b.RightStick }, ButtonState.Pressed) >= 0;
+                padX += (s.DPad.Right == ButtonState.Pressed ? 1 : 0) - (s.DPad.Left == ButtonState.Pressed ? 1 : 0) + s.ThumbSticks.Left.X;
+                padY += (s.DPad.Up == ButtonState.Pressed ? 1 : 0) - (s.DPad.Down == ButtonState.Pressed ? 1 : 0) + s.ThumbSticks.Left.Y;
+            }
         }
         internal static void Clear()
         {
@@ -45,13 +61,13 @@ namespace UnityEngine
         }
 
         public static Vector3 mousePosition { get; internal set; }
-        public static bool anyKey => frameKeys.Count > 0 || Array.IndexOf(frameMouse, true) >= 0;
+        public static bool anyKey => frameKeys.Count > 0 || Array.IndexOf(frameMouse, true) >= 0 || padButton;
         public static bool GetKey(KeyCode key) => key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2 ? GetMouseButton(key - KeyCode.Mouse0) : frameKeys.Contains(key);
         public static bool GetMouseButton(int button) => frameMouse[button];
         public static bool GetMouseButtonDown(int button) => frameMouse[button] && !prevMouse[button];
         public static bool GetMouseButtonUp(int button) => !frameMouse[button] && prevMouse[button];
         public static float GetAxis(string axisName) =>
-            axes.TryGetValue(axisName, out var v) ? v : throw new ArgumentException("Input Axis " + axisName + " is not setup.");
-        public static string[] GetJoystickNames() => XInputDotNetPure.GamePad.ConnectedNames;
+            axes.TryGetValue(axisName, out var v) ? Mathf.Clamp(v + (axisName == "Horizontal_UI" ? padX : axisName == "Vertical_UI" ? padY : 0), -1, 1) : throw new ArgumentException("Input Axis " + axisName + " is not setup.");
+        public static string[] GetJoystickNames() => GamePad.ConnectedNames;
     }
 }
