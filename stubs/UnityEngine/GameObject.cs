@@ -13,13 +13,12 @@ namespace UnityEngine
         internal Where where;
         internal bool active = true;
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             transform = new Transform { go = this };
             this.components.Add(transform);
             Host.all.Add(this);
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform { get; private set; }
@@ -37,7 +36,7 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;

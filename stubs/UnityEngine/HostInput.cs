@@ -10,17 +10,16 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool held)
         {
-            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2) SetMouseButton(key - KeyCode.Mouse0, held);
+            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2) Input.mouse[key - KeyCode.Mouse0] = held;
             else if (held) Input.keys.Add(key); else Input.keys.Remove(key);
         }
-        public static void SetMouseButton(int button, bool held) => Input.mouse[button] = held;
         public static Vector3 MousePosition
         {
             get => Input.mousePosition;
             set { if (value != Input.mousePosition) PointerTarget = null; Input.mousePosition = value; }
         }
         public static void SetAxis(string axis, float value) => Input.axes[axis] = Mathf.Clamp(value, -1, 1);
-        public static void ReleaseAll() { Input.Clear(); XInputDotNetPure.GamePad.ReleaseAll(); PointerTarget = null; Cursor.visible = true; }
+        internal static void ReleaseAll() { Input.Clear(); XInputDotNetPure.GamePad.ReleaseAll(); PointerTarget = null; Cursor.visible = true; }
 
         public static bool Click(string objectName)
         {
