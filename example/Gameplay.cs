@@ -104,13 +104,19 @@ public static partial class Scenes
             Physics2D.IgnoreLayerCollision(a, b);
     }
 
-    static void Survival()
+    // What both play scenes start with: the common objects, the collision matrix, the camera's follow style, the HUD and the player.
+    static void Level(GameManager.GameMode mode, CameraFollow.FollowStyle style)
     {
-        var canvas = Common(GameManager.GameMode.Survival);
+        var canvas = Common(mode);
         Layers();
-        Follow(CameraFollow.FollowStyle.Immobile);
+        Follow(style);
         Hud(canvas);
         MakePlayer(Obj("Player"), PlayerIndex.One);
+    }
+
+    static void Survival()
+    {
+        Level(GameManager.GameMode.Survival, CameraFollow.FollowStyle.Immobile);
         var sm = Obj("SurvivalManager", null, "LevelManager").AddComponent<SurvivalManager>();
         sm.maxNumberOfAliensAtOnce = 12;
         sm.spawnerPrefab = Prefabs.Spawner;
@@ -124,11 +130,7 @@ public static partial class Scenes
 
     static void Story()
     {
-        var canvas = Common(GameManager.GameMode.Story);
-        Layers();
-        Follow(CameraFollow.FollowStyle.Threshold);
-        Hud(canvas);
-        MakePlayer(Obj("Player"), PlayerIndex.One);
+        Level(GameManager.GameMode.Story, CameraFollow.FollowStyle.Threshold);
         Obj("LevelManager", null, "LevelManager").AddComponent<LevelManager>();
 
         var elder = Body(Obj("Elder"), 0.6f, NPCs).AddComponent<NPC>();
@@ -252,16 +254,22 @@ public static partial class Scenes
         return a;
     }
 
-    public static T Bullet<T>(string name, int layer, int damage, float speed, int lifetime) where T : Bullet
+    // A prefab that others pass through, told when they touch it: sprite, rigidbody and a trigger box of the sprite's size.
+    static GameObject TriggerBody(string name, int layer, float width, float height)
     {
         var go = Host.Prefab(name);
         go.layer = layer;
-        go.AddComponent<SpriteRenderer>().sprite = new Sprite(name, 0.15f, 0.3f);
+        go.AddComponent<SpriteRenderer>().sprite = new Sprite(name, width, height);
         go.AddComponent<Rigidbody2D>();
         var col = go.AddComponent<BoxCollider2D>();
-        col.size = new Vector2(0.15f, 0.3f);
+        col.size = new Vector2(width, height);
         col.isTrigger = true;
-        var b = go.AddComponent<T>();
+        return go;
+    }
+
+    public static T Bullet<T>(string name, int layer, int damage, float speed, int lifetime) where T : Bullet
+    {
+        var b = TriggerBody(name, layer, 0.15f, 0.3f).AddComponent<T>();
         b.damage = damage;
         b.moveSpeed = speed;
         b.lifetime = lifetime;
@@ -278,13 +286,7 @@ public static partial class Scenes
 
     public static GameObject PowerUp(string name, params Augment[] augments)
     {
-        var go = Host.Prefab(name);
-        go.layer = PowerUps;
-        go.AddComponent<SpriteRenderer>().sprite = new Sprite(name, 0.5f, 0.5f);
-        go.AddComponent<Rigidbody2D>();
-        var col = go.AddComponent<BoxCollider2D>();
-        col.size = new Vector2(0.5f, 0.5f);
-        col.isTrigger = true;
+        var go = TriggerBody(name, PowerUps, 0.5f, 0.5f);
         go.AddComponent<global::PowerUp>().augments = augments;
         return go;
     }

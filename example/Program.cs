@@ -161,7 +161,7 @@ public static class Program
         if (tg != null) parts.Add("toggle " + (tg.isOn ? "on" : "off"));
         var img = o.GetComponent<Image>();
         if (img != null && o.name != "Fill") parts.Add($"image {img.sprite?.name ?? "-"}{(img.color.a < 1 ? $" alpha {img.color.a:0.##}" : "")}");
-        var sel = (Selectable)o.GetComponent<Button>() ?? (Selectable)tg ?? s;
+        var sel = o.GetComponent<Selectable>();
         if (sel is Button) parts.Add($"button \"{o.GetComponentInChildren<Text>()?.text}\"");
         if (sel != null && !sel.interactable) parts.Add("(disabled)");
         if (sel != null && EventSystem.current?.currentSelectedGameObject == o) parts.Add("[selected]");

@@ -50,7 +50,7 @@ namespace UnityEngine
         public Color color = Color.white;
         internal override Vector3 Size
         {
-            get { var s = transform.lossyScale; return sprite == null ? Vector3.zero : new Vector3(sprite.width * Math.Abs(s.x), sprite.height * Math.Abs(s.y), 0); }
+            get { return sprite == null ? Vector3.zero : transform.ScaledSize(sprite.width, sprite.height); }
         }
     }
 

@@ -27,9 +27,8 @@ namespace UnityEngine
             var s = clickable.LastOrDefault(o => o.name == objectName) ?? clickable.LastOrDefault(o => o.GetComponentInChildren<Text>()?.text == objectName);
             if (s == null) return false;
             PointerTarget = s;
-            var sel = (Selectable)s.GetComponent<Button>() ?? s.GetComponent<Toggle>();
-            if (!sel.interactable || !sel.enabled) return true;
-            Call(() => { if (sel is Button b) b.onClick.Invoke(); else ((Toggle)sel).isOn = !((Toggle)sel).isOn; });
+            var sel = s.GetComponent<Selectable>();
+            if (sel.interactable && sel.enabled) Call(sel.Press);
             return true;
         }
     }

@@ -32,7 +32,7 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(1, 1);
-        internal override Vector3 Size { get { var s = transform.lossyScale; return new Vector3(size.x * Math.Abs(s.x), size.y * Math.Abs(s.y), 0); } }
+        internal override Vector3 Size => transform.ScaledSize(size.x, size.y);
     }
 
     public class Collision2D

@@ -24,6 +24,7 @@ namespace UnityEngine
         public Quaternion rotation { get => p == null ? lr : p.rotation * lr; set => lr = p == null ? value : Quaternion.Inverse(p.rotation) * value; }
         public Vector3 up => rotation * Vector3.up;
         internal Vector3 lossyScale => p == null ? ls : Vector3.Scale(p.lossyScale, ls);
+        internal Vector3 ScaledSize(float width, float height) { var s = lossyScale; return new Vector3(width * Math.Abs(s.x), height * Math.Abs(s.y), 0); }
 
         Vector3 TransformPoint(Vector3 v)
         {
