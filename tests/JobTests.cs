@@ -124,14 +124,13 @@ public class JobTests
         Assert.True(input.GetButtonDown("Submit"));
         Assert.Equal((InputManager.InputMethod.MouseAndKeyboard, "KeyEnter"), (input.CurrentInputMethod, hint.sprite.name));
         Play.Click("SettingsButton");
-        void Pad1(string button) { GamePad.SetButton(PlayerIndex.One, button, true); Play.Frames(1); GamePad.SetButton(PlayerIndex.One, button, false); Play.Frames(1); }
-        Pad1("B");
+        Play.PadPress(PlayerIndex.One, "B");
         Assert.Equal(("MenuPanel", "PadA"), (Manager.UI.CurrentPanel.name, hint.sprite.name));
-        Pad1("DPad_Down");                             // nothing selected: the menu's first button
-        Pad1("DPad_Down");
+        Play.PadPress(PlayerIndex.One, "DPad_Down");   // nothing selected: the menu's first button
+        Play.PadPress(PlayerIndex.One, "DPad_Down");
         Assert.Equal("StoryButton", EventSystem.current.currentSelectedGameObject.name);
-        Pad1("DPad_Up");
-        Pad1("A");
+        Play.PadPress(PlayerIndex.One, "DPad_Up");
+        Play.PadPress(PlayerIndex.One, "A");
         Play.Frames(1);
         Assert.Equal("survival", Host.CurrentScene);
         var p = Manager.Game.Player.transform;
@@ -415,8 +414,6 @@ public class JobTests
         Play.NoExceptions();
     }
 
-    static void Pad2(string button) { GamePad.SetButton(PlayerIndex.Two, button, true); Play.Frames(1); GamePad.SetButton(PlayerIndex.Two, button, false); Play.Frames(1); }
-
     [Fact] // 13
     public void SecondPlayer()
     {
@@ -424,7 +421,7 @@ public class JobTests
         GamePad.Connect(PlayerIndex.Two);
         Play.Frames(2);
         Assert.True(Play.Active("JoinTag") && Play.Active("BuddyHUD") && !Play.Active("BuddyInfo"));
-        Pad2("A");
+        Play.PadPress(PlayerIndex.Two, "A");
         var buddy = Manager.Game.Buddy;
         Assert.True(buddy && Play.Active("BuddyInfo") && !Play.Active("JoinTag"));
         Assert.Equal(CameraFollow.FollowStyle.Multiplayer, Manager.Game.CameraFollow.followStyle);
@@ -434,11 +431,11 @@ public class JobTests
         var mid = (Manager.Game.Player.transform.position + buddy.transform.position) / 2;
         Assert.True(buddy.transform.position.x > 3, "the buddy moves with its stick");
         Assert.InRange(Vector2.Distance(mid, Scenes.Cam.transform.position), 0f, 0.01f);
-        Pad2("Start");
+        Play.PadPress(PlayerIndex.Two, "Start");
         Assert.Equal("BuddyPausedPanel", Manager.UI.CurrentPanel.name);
         Play.Click("RemoveBuddyButton");
         Assert.Equal("ConfirmationPanel", Manager.UI.CurrentPanel.name);
-        Pad2("A");
+        Play.PadPress(PlayerIndex.Two, "A");
         Play.Frames(2);
         Assert.True(!Manager.Game.Buddy && !buddy && !Manager.Game.IsPaused);
         Assert.Equal("HUDPanel", Manager.UI.CurrentPanel.name);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using XInputDotNetPure;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -35,6 +36,15 @@ static class Play
 
     // Presses the keys for one frame, then runs one more frame released.
     public static void Press(params KeyCode[] keys) { Frames(1, keys); Host.RunFrames(1); }
+
+    // Presses a button of a gamepad for one frame, then runs one more frame released.
+    public static void PadPress(PlayerIndex index, string button)
+    {
+        GamePad.SetButton(index, button, true);
+        Host.RunFrames(1);
+        GamePad.SetButton(index, button, false);
+        Host.RunFrames(1);
+    }
 
     // Clicks an active button or toggle by object name (or label text); fails the test if none.
     public static void Click(string name)

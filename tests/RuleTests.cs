@@ -24,7 +24,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void ActorArmorTakesDamageBeforeHealthAndDeathRemovesTheActor()
+    public void ActorArmorTakesDamageBeforeHealthAndDeathDropsTheAugments()
     {
         Go("story");
         var p = P;
