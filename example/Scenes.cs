@@ -139,6 +139,7 @@ public static partial class Scenes
 {
     public static GameObject Cam;
     public static readonly Font PrimaryFont = new Font("Primary"), SecondaryFont = new Font("Secondary"), TitleFont = new Font("Title");
+    public static readonly FontSizes Sizes = new FontSizes { xs = 12, sm = 16, md = 20, lg = 28, xl = 40, en = 64 };
     static Sprite Art(string name) => new Sprite(name, 0.5f, 0.5f);
 
     public static void Register()
@@ -158,7 +159,7 @@ public static partial class Scenes
         var ui = m.AddComponent<UIManager>();
         ui.typeSpeed = 40;
         ui.primaryFont = PrimaryFont; ui.secondaryFont = SecondaryFont; ui.titleFont = TitleFont;
-        ui.fontSizes = new FontSizes { xs = 12, sm = 16, md = 20, lg = 28, xl = 40, en = 64 };
+        ui.fontSizes = Sizes;
         ui.confirmationPanelPrefab = Prefabs.Confirmation;
         ui.pausedPanelPrefab = Prefabs.Paused;
         ui.buddyPausedPanelPrefab = Prefabs.BuddyPaused;
@@ -261,7 +262,14 @@ public static partial class Scenes
     public static Text Label(Transform parent, string name, string text, FontSize size = FontSize.MD, FontType font = FontType.Primary)
     {
         var go = Ui(parent, name);
-        if (!text.StartsWith("$")) { var plain = go.AddComponent<Text>(); plain.text = text; plain.font = PrimaryFont; return plain; }
+        if (!text.StartsWith("$"))   // plain text: the font and size a LocalizedText would take, without its language hook
+        {
+            var plain = go.AddComponent<Text>();
+            plain.text = text;
+            plain.font = new[] { PrimaryFont, SecondaryFont, TitleFont }[(int)font];
+            plain.fontSize = new[] { Sizes.xs, Sizes.sm, Sizes.md, Sizes.lg, Sizes.xl, Sizes.en }[(int)size];
+            return plain;
+        }
         var t = go.AddComponent<LocalizedText>();
         t.fontType = font;
         t.fontPointSize = size;

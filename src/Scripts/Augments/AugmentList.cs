@@ -183,7 +183,7 @@ public class AugmentList : IEnumerable<Augment>
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
-        return allAugments.GetEnumerator();
+        return GetEnumerator();
     }
 
     public IEnumerator<Augment> GetEnumerator()

@@ -228,8 +228,8 @@ public class AudioManager : Manager
 
 	private IEnumerator PlayMusic(Action finishAction)
 	{
-		// An unmute cancels a fade-out that is still running.
-		if (musicIsFadingOut) { StopCoroutine("PauseMusic"); musicIsTransitioning = musicIsFadingOut = false; }
+		// An unmute cancels a fade-out that is still running, and fades back in from where it stopped.
+		if (musicIsFadingOut) { StopCoroutine("PauseMusic"); musicIsTransitioning = musicIsFadingOut = false; Music.Pause(); }
 
 		// Cancel if the song is already playing. We don't want to play the song twice.
 		if (Music.isPlaying) { yield break; }
@@ -265,8 +265,8 @@ public class AudioManager : Manager
 		// A mute cancels a fade-in that is still running.
 		if (musicIsTransitioning && !musicIsFadingOut) { StopCoroutine("PlayMusic"); musicIsTransitioning = false; }
 
-		// Cancel if the song isn't playing. There's nothing to pause if it's not playing.
-		if (!Music.isPlaying) { yield break; }
+		// Cancel if the song isn't playing. There's nothing to pause if it's not playing, so finish right away.
+		if (!Music.isPlaying) { if (finishAction != null) { finishAction(); } yield break; }
 		
 		// Cancel if the song is already on the track of fading out.
 		if (!musicIsTransitioning)

@@ -159,7 +159,7 @@ public abstract class Combat : MonoBehaviour
 	/// <value><c>true</c> if this instance can shoot; otherwise, <c>false</c>.</value>
 	public virtual bool CanShoot
 	{
-		get { return fireTimer.Elapsed.Seconds + (fireTimer.Elapsed.Milliseconds / 1000f) >= rateOfFire; }
+		get { return fireTimer.Elapsed.TotalSeconds >= rateOfFire; }
 	}
 
 	/// <summary>
@@ -201,7 +201,7 @@ public abstract class Combat : MonoBehaviour
 
 		for (int i = 0; i < bulletsToShoot; i++)
 		{
-			float rad = (2 * Mathf.PI) * (i / (bulletsToShoot - 1f));
+			float rad = (2 * Mathf.PI) * (i / (float)bulletsToShoot);
 			float deg = 57.29578f * (rad);
 
 			bulletMoveRotation = Quaternion.AngleAxis(deg - 90 - (shootsBackwards ? 180 : 0), Vector3.forward);

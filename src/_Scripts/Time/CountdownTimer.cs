@@ -101,7 +101,7 @@ public class CountdownTimer
 			
 			// Compute the actual elapsed time between the last update and now
 			// in case we're in slo-mo, for example.
-			float elapsed = (Time.time - timeAtLastUpdate) * Time.timeScale;
+			float elapsed = Time.time - timeAtLastUpdate;
 			
 			this.RemainingSeconds -= elapsed;
 			timeAtLastUpdate = Time.time;

@@ -35,7 +35,7 @@ public class DialogueManager : Manager {
 						braces.Push(letter);
 						inAttribute = true;
 					} else if (letter == '}') {
-						braces.Pop();
+						if (braces.Count > 0) braces.Pop();
 						inAttribute = false;
 						switch (currentAttrName) {
 

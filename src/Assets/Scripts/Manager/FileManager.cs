@@ -74,7 +74,7 @@ public class FileManager : Manager {
 	void Awake() {
 		CreateDirectories();
 		//parse the boss name file.
-		string[] parsedData = bossNames.text.Split ('\n');
+		string[] parsedData = bossNames.text.Split (new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 		bool atPrefixes = false;
 		bool atSuffixes = false;
 		System.Collections.Generic.List<string> pfxs = new System.Collections.Generic.List<string>();

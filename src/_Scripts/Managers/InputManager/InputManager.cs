@@ -26,10 +26,11 @@ public class InputManager : Manager
         get { return currentInputMethod; }
         private set
         {
+            bool changed = currentInputMethod != value;
             currentInputMethod = value;
             if (value != InputMethod.MouseAndKeyboard)
                 Cursor.visible = false;
-            if (OnInputMethodChanged != null)
+            if (changed && OnInputMethodChanged != null)
                 OnInputMethodChanged();
         }
     }
@@ -624,11 +625,11 @@ public class InputManager : Manager
             foreach (PlayerInput pi in inputs)
                 pi.Update();
 
-            //Update button state
-            UpdateControls();
-
             //Get inputs
             Update(true);
+
+            //Update button state
+            UpdateControls();
         }
         #endregion
 

@@ -110,7 +110,7 @@ public class Alien : Actor
     protected override void Start()
     {
         base.Start();
-		
+        CurrentState = defaultState;
 		
     }
 

@@ -29,7 +29,7 @@ public class ConfirmationPanel : Panel
         infoTag.text = info;
         yes.onClick.AddListener(yesAction);
         no.onClick.AddListener(noAction);
-        decisionMaker = PlayerIndex.Two;
+        decisionMaker = PlayerIndex.One;
         summoningSickness = true;
 
         SetConstantButtonActions();

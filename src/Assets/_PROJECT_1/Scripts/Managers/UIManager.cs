@@ -84,7 +84,7 @@ public class UIManager : Manager
         {
             RemovePanel(CurrentPanel);
         }
-        if (eventSystem.currentSelectedGameObject != null)
+        if (eventSystem.currentSelectedGameObject != null && CurrentPanel != null)
         {
             CurrentPanel.CurrentlySelected = eventSystem.currentSelectedGameObject.GetComponent<Selectable>();
         }
@@ -275,7 +275,7 @@ public class UIManager : Manager
             RegisteredActivePanels.Remove(panelToRemove.gameObject);
             panelToRemove.Remove();
         }
-        if (CurrentPanel.CurrentlySelected != null && Manager.InputInfo.CurrentInputMethod == InputManager.InputMethod.Gamepad)
+        if (CurrentPanel != null && CurrentPanel.CurrentlySelected != null && Manager.InputInfo.CurrentInputMethod == InputManager.InputMethod.Gamepad)
         {
             eventSystem.SetSelectedGameObject(CurrentPanel.CurrentlySelected.gameObject);
         }
@@ -290,7 +290,7 @@ public class UIManager : Manager
         RegisteredActivePanels.Remove(panelReference.gameObject);
         panelReference.Remove();
         
-        if (CurrentPanel.CurrentlySelected != null && Manager.InputInfo.CurrentInputMethod == InputManager.InputMethod.Gamepad)
+        if (CurrentPanel != null && CurrentPanel.CurrentlySelected != null && Manager.InputInfo.CurrentInputMethod == InputManager.InputMethod.Gamepad)
         {
             eventSystem.SetSelectedGameObject(CurrentPanel.CurrentlySelected.gameObject);
         }

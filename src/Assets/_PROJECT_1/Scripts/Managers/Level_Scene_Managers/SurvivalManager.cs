@@ -179,7 +179,7 @@ public class SurvivalManager : LevelManager {
 
     private void MakeBossSpawner()
     {
-        Instantiate(bossSpawnerPrefab, Manager.Game.CameraFollow.GetRandomPositionWithinViewport(), spawnerPrefab.transform.localRotation);
+        Instantiate(bossSpawnerPrefab, Manager.Game.CameraFollow.GetRandomPositionWithinViewport(), bossSpawnerPrefab.transform.localRotation);
     }
 
     private void MakePowerUp()
