@@ -408,6 +408,10 @@ public class JobTests
         Play.Click("NoButton");
         Assert.Equal(("survival", "PausedPanel"), (Host.CurrentScene, Manager.UI.CurrentPanel.name));
         Play.Click("QuitButton");
+        foreach (var x in new[] { 1, 0, 1, 0 }) { Host.SetAxis("Horizontal_UI", x); Host.RunFrames(1); }   // right arrow twice: No
+        Play.Press(KeyCode.Return);
+        Assert.Equal(("survival", "PausedPanel"), (Host.CurrentScene, Manager.UI.CurrentPanel.name));
+        Play.Click("QuitButton");
         Play.Click("YesButton");
         Play.Frames(2);
         Assert.Equal(("main", 1f), (Host.CurrentScene, Time.timeScale));

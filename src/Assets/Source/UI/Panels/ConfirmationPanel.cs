@@ -60,7 +60,9 @@ public class ConfirmationPanel : Panel
     {
         if(!summoningSickness)
         {
-            if(Manager.InputInfo.GetButtonDown(decisionMaker, "Submit"))
+            // A selected Yes or No is submitted by the event system.
+            GameObject selected = Manager.UI.EventSystem.currentSelectedGameObject;
+            if(Manager.InputInfo.GetButtonDown(decisionMaker, "Submit") && selected != yes.gameObject && selected != no.gameObject)
                 if(yes.onClick != null)
                     yes.onClick.Invoke();
 
