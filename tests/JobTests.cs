@@ -382,6 +382,11 @@ public class JobTests
         Assert.Equal((1, 0, 0), (Survival.Wave, Survival.TotalNumSpawnersDestroyed, Survival.TotalNumEnemiesKilled));
         Assert.True(!Manager.Game.IsFrozen && p.gameObject.activeSelf && !p.IsDead && p.Health == p.MaxHealth);
         Assert.Equal("HUDPanel", Manager.UI.CurrentPanel.name);
+        foreach (var s in AlienSpawner.Spawners.ToList()) s.Kill();
+        Play.Frames(15);
+        p.Kill();                                      // dying as the wave ends: the next wave revives it
+        Play.Frames(60);
+        Assert.True(Survival.Wave == 2 && p.gameObject.activeSelf && !p.IsDead);
         Play.NoExceptions();
     }
 
@@ -407,8 +412,11 @@ public class JobTests
         Play.Click("QuitButton");
         Play.Click("NoButton");
         Assert.Equal(("survival", "PausedPanel"), (Host.CurrentScene, Manager.UI.CurrentPanel.name));
-        Play.Click("QuitButton");
-        foreach (var x in new[] { 1, 0, 1, 0 }) { Host.SetAxis("Horizontal_UI", x); Host.RunFrames(1); }   // right arrow twice: No
+        void Arrow(string axis, int v) { Host.SetAxis(axis, v); Host.RunFrames(1); Host.SetAxis(axis, 0); Host.RunFrames(1); }
+        for (int i = 0; i < 4; i++) Arrow("Vertical_UI", -1);    // the arrows reach Quit, Return opens the confirmation
+        Play.Press(KeyCode.Return);
+        Arrow("Horizontal_UI", 1);
+        Arrow("Horizontal_UI", 1);                                // the arrows reach No, Return keeps the game
         Play.Press(KeyCode.Return);
         Assert.Equal(("survival", "PausedPanel"), (Host.CurrentScene, Manager.UI.CurrentPanel.name));
         Play.Click("QuitButton");
@@ -553,6 +561,14 @@ public class JobTests
     {
         var data = Play.Start("story", paced: false);
         TakeQuest();
+        Play.Press(KeyCode.Escape);
+        Play.Click("QuitButton");
+        Play.Click("YesButton");
+        Play.Frames(2);
+        Play.Press(KeyCode.Space);
+        Play.Click("StoryButton");
+        Play.Frames(2);
+        Assert.NotNull(TakeQuest());                   // the talk left unsaved is dropped: the Elder gives the quest again
         Play.Press(KeyCode.Escape);
         Play.Click("SaveButton");
         Play.Click("ResumeButton");

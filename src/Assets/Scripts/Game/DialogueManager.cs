@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Manages interaction between the player and npc's through text. Handles text boxes, dialogue loading from files, and dialogue state.
@@ -252,6 +253,11 @@ public class DialogueManager : Manager {
 	public bool DialogueJustClosed { get; private set; }
 
 	private void Awake() {}
+
+	// Requests not yet taken up go with the level, as its unsaved dialogue places do.
+	protected override void OnLevelFinishedLoading(Scene scene, LoadSceneMode mode) {
+		requestedSectionChanges.Clear();
+	}
 
 	void Start() {}
 

@@ -427,6 +427,9 @@ public abstract class Actor : MonoBehaviour {
             yield return null;
         }
 
+        // Revived while dying (a new wave): the death is called off.
+        if (isDead == false) { yield break; }
+
         Death();
 
         if (IsAPlayer == false)

@@ -76,6 +76,9 @@ public class ConfirmationPanel : Panel
 
     private void SetConstantButtonActions()
     {
+        // A selection left on the panel beneath would take this panel's arrows and Submit.
+        Manager.UI.EventSystem.SetSelectedGameObject(null);
+
         yes.onClick.AddListener(() =>
         {
             RemoveSelf();
