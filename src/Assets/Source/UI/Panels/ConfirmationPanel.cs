@@ -76,9 +76,6 @@ public class ConfirmationPanel : Panel
 
     private void SetConstantButtonActions()
     {
-        // A selection left on the panel beneath would take this panel's arrows and Submit.
-        Manager.UI.EventSystem.SetSelectedGameObject(null);
-
         yes.onClick.AddListener(() =>
         {
             RemoveSelf();

@@ -201,6 +201,8 @@ public class UIManager : Manager
     private GameObject MakePanel(GameObject panelPrefab)
     {
         justMadePanel = true;
+        // A selection left on the panel beneath would take the new panel's arrows and Submit.
+        eventSystem.SetSelectedGameObject(null);
         GameObject panel = Instantiate(panelPrefab, canvas.transform) as GameObject;
         panel.name = panel.name.Replace("(Clone)", string.Empty);
         RegisteredActivePanels.Add(panel);
