@@ -98,7 +98,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = MathF.PI, Rad2Deg = 180f / PI;
+        public const float PI = MathF.PI, Rad2Deg = 1f / Deg2Rad;
         internal const float Deg2Rad = PI / 180f;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         static float Clamp01(float v) => Clamp(v, 0, 1);

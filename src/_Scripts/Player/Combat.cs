@@ -202,7 +202,7 @@ public abstract class Combat : MonoBehaviour
 		for (int i = 0; i < bulletsToShoot; i++)
 		{
 			float rad = (2 * Mathf.PI) * (i / (float)bulletsToShoot);
-			float deg = 57.29578f * (rad);
+			float deg = Mathf.Rad2Deg * (rad);
 
 			bulletMoveRotation = Quaternion.AngleAxis(deg - 90 - (shootsBackwards ? 180 : 0), Vector3.forward);
 			
@@ -221,7 +221,7 @@ public abstract class Combat : MonoBehaviour
 		for (int i = 0; i < bulletsToShoot; i++)
 		{
 			float rad = (Mathf.PI / 2) * (i / (bulletsToShoot - 1f));
-			float deg = 57.29578f * (rad) + transform.localEulerAngles.z;
+			float deg = Mathf.Rad2Deg * (rad) + transform.localEulerAngles.z;
 			
 			direction = Quaternion.AngleAxis(deg - 45 - (shootsBackwards ? 180 : 0), Vector3.forward);
 			
