@@ -233,10 +233,10 @@ public class CameraFollow : MonoBehaviour
 
 	public Vector2 GetRandomPositionWithinViewport()
 	{
-		Vector2 left = new Vector2(this.ViewportBoundsInWorldCoords.left, this.ViewportBoundsInWorldCoords.right);
-		Vector2 right = new Vector2(this.ViewportBoundsInWorldCoords.bottom, this.ViewportBoundsInWorldCoords.top);
+		Vector2 horizontalRange = new Vector2(this.ViewportBoundsInWorldCoords.left, this.ViewportBoundsInWorldCoords.right);
+		Vector2 verticalRange = new Vector2(this.ViewportBoundsInWorldCoords.bottom, this.ViewportBoundsInWorldCoords.top);
 		
-		return new Vector2(Manager.RandomFloatFromRange(left), Manager.RandomFloatFromRange(right));
+		return new Vector2(Manager.RandomFloatFromRange(horizontalRange), Manager.RandomFloatFromRange(verticalRange));
 	}
 
 	public bool IsOutOfHorizontalBounds(Vector3 position)
