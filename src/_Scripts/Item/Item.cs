@@ -32,7 +32,7 @@ public class Item : MonoBehaviour, IInteractable
 	{
 		if (Vector3.Distance(Manager.Game.Player.transform.position, transform.position) < 0.5 && Manager.InputInfo.GetButtonDown("Interact"))
 		{
-			Interact((Actor)Manager.Game.Player);
+			Interact(Manager.Game.Player);
 		}
 	}
 

@@ -203,7 +203,7 @@ public class UIManager : Manager
         justMadePanel = true;
         // A selection left on the panel beneath would take the new panel's arrows and Submit.
         eventSystem.SetSelectedGameObject(null);
-        GameObject panel = Instantiate(panelPrefab, canvas.transform) as GameObject;
+        GameObject panel = Instantiate(panelPrefab, canvas.transform);
         panel.name = panel.name.Replace("(Clone)", string.Empty);
         RegisteredActivePanels.Add(panel);
         return panel;

@@ -60,7 +60,7 @@ public class CameraMapTraveller : MonoBehaviour
 
         while(true)
         {
-            bool switchSpots = lingerTimer.Update() ? true : false;
+            bool switchSpots = lingerTimer.Update();
 
             if(switchSpots)
             {

@@ -79,9 +79,8 @@ public class QuestAffector : MonoBehaviour
         }
 
         // --Check if the target variable's value is a bool.
-        bool isBool = false;
-        bool b = false;
-        isBool = Boolean.TryParse(quest.Variables[targetVarName], out b);
+        bool b;
+        bool isBool = Boolean.TryParse(quest.Variables[targetVarName], out b);
 
         // ----If it is a bool...(Bool's can only use =)
         if(isBool)

@@ -829,10 +829,8 @@ public class InputManager : Manager
             {
                 assignedIndex = p;
                 name = n.Attributes["name"].Value;
-                string posString = string.Empty;
-                string altPosString = string.Empty;
-                posString = n.Attributes["pos"] != null ? n.Attributes["pos"].Value : null;
-                altPosString = n.Attributes["altPos"] != null ? n.Attributes["altPos"].Value : null;
+                string posString = n.Attributes["pos"] != null ? n.Attributes["pos"].Value : null;
+                string altPosString = n.Attributes["altPos"] != null ? n.Attributes["altPos"].Value : null;
                 UpdateStates += () =>
                 {
                     prevPos = pos;
@@ -894,10 +892,8 @@ public class InputManager : Manager
                 assignedIndex = p;
                 name = n.Attributes["name"].Value;
                 activation = float.Parse(n.Attributes["activation"].Value);
-                string posString = string.Empty;
-                string altPosString = string.Empty;
-                posString = n.Attributes["pos"] != null ? n.Attributes["pos"].Value : null;
-                altPosString = n.Attributes["altPos"] != null ? n.Attributes["altPos"].Value : null;
+                string posString = n.Attributes["pos"] != null ? n.Attributes["pos"].Value : null;
+                string altPosString = n.Attributes["altPos"] != null ? n.Attributes["altPos"].Value : null;
                 UpdateStates += () =>
                 {
                     prevValue = value;
@@ -920,10 +916,8 @@ public class InputManager : Manager
             {
                 assignedIndex = p;
                 name = n.Attributes["name"].Value;
-                string xString = string.Empty;
-                string yString = string.Empty;
-                xString = n.Attributes["horizontal"] != null ? n.Attributes["horizontal"].Value : null;
-                yString = n.Attributes["vertical"] != null ? n.Attributes["vertical"].Value : null;
+                string xString = n.Attributes["horizontal"] != null ? n.Attributes["horizontal"].Value : null;
+                string yString = n.Attributes["vertical"] != null ? n.Attributes["vertical"].Value : null;
                 UpdateStates += () =>
                 {
                     axisData.X = GetAxis(AssignedState, xString);
@@ -1014,14 +1008,11 @@ public class InputManager : Manager
             public Button(XmlNode n)
             {
                 name = n.Attributes["name"].Value;
-                string posString = string.Empty;
-                string altPosString = string.Empty;
-                string attribute;
-                attribute = posString = n.Attributes["pos"] != null ? n.Attributes["pos"].Value : null;
-                if (attribute != null)
+                string posString = n.Attributes["pos"] != null ? n.Attributes["pos"].Value : null;
+                if (posString != null)
                     pos = GetButtonState(posString);
-                attribute = altPosString = n.Attributes["altPos"] != null ? n.Attributes["altPos"].Value : null;
-                if (attribute != null)
+                string altPosString = n.Attributes["altPos"] != null ? n.Attributes["altPos"].Value : null;
+                if (altPosString != null)
                     altPos = GetButtonState(altPosString);
                 UpdateStates += () =>
                 {
@@ -1062,14 +1053,10 @@ public class InputManager : Manager
             public Axis(XmlNode n)
             {
                 name = n.Attributes["name"].Value;
-                string xPos = string.Empty;
-                string xNeg = string.Empty;
-                string yPos = string.Empty;
-                string yNeg = string.Empty;
-                xPos = n.Attributes["horizontalPos"].Value;
-                xNeg = n.Attributes["horizontalNeg"].Value;
-                yPos = n.Attributes["verticalPos"].Value;
-                yNeg = n.Attributes["verticalNeg"].Value;
+                string xPos = n.Attributes["horizontalPos"].Value;
+                string xNeg = n.Attributes["horizontalNeg"].Value;
+                string yPos = n.Attributes["verticalPos"].Value;
+                string yNeg = n.Attributes["verticalNeg"].Value;
                 UpdateStates += () =>
                 {
                     axisData.X = GetAxis(xPos, xNeg);

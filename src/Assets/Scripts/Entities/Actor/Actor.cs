@@ -364,7 +364,7 @@ public abstract class Actor : MonoBehaviour {
 
     public void AllowMovement(int boolean)
     {
-        MovementAllowed = (boolean == 1) ? true : false;
+        MovementAllowed = boolean == 1;
     }
 
     public void AllowMovement(bool value)

@@ -43,8 +43,6 @@ public class ButtonActions : MonoBehaviour {
 
 	public void MakePanel(string panelName)
 	{
-		string p = panelName.ToLower();
-
 		Manager.UI.MakePanel(panelName);
 	}
 

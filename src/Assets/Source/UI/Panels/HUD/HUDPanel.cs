@@ -113,7 +113,7 @@ public class HUDPanel : Panel
         Metal = Manager.Game.Player.Metal;
 
         // Boss health/armor bars.
-        bossGrouper.SetActive(BossSpawner.Boss == null ? false : true);
+        bossGrouper.SetActive(BossSpawner.Boss != null);
 
         if(BossSpawner.Boss != null)
         {
